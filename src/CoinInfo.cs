@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CoinInfo : MonoBehaviour
+{
+    public int Price;
+    public string Id;
+}

@@ -1,0 +1,57 @@
+/*
+ * Turns shots back as they enter its trigger and wears down as it absorbs them, destroying itself
+ * once MaxDamageValue reaches zero.
+ */
+using System;
+using UnityEngine;
+
+public class ShotReflector : MonoBehaviour
+{
+	[HideInInspector]
+	public Transform ParentTransform;
+
+	[HideInInspector]
+	public int MaxDamageValue;
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		bool flag = other.tag == "Shot";
+		if (flag)
+		{
+			Shot component = other.transform.GetComponent<Shot>();
+			// The shot takes ParentTransform as its origin, so a second contact with the same shot
+			// is ignored and it cannot hit that owner.
+			bool flag2 = component.ShotOrigin != this.ParentTransform;
+			if (flag2)
+			{
+				component.ShotOrigin = this.ParentTransform;
+				component.Reflect();
+				// A budget of 30 survives two shots of Damage 10 and is destroyed by the third.
+				this.MaxDamageValue -= component.Damage;
+				bool flag3 = this.MaxDamageValue <= 0;
+				if (flag3)
+				{
+					UnityEngine.Object.Destroy(base.gameObject);
+				}
+			}
+		}
+	}
+
+	public void AddDamage(int damage)
+	{
+		this.MaxDamageValue -= damage;
+		bool flag = this.MaxDamageValue <= 0;
+		if (flag)
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+	}
+}
