@@ -1,7 +1,5 @@
 using UnityEngine;
-using GameAssets;
 using System;
-using Assets.Scripts;
 using UnityEngine.UI;
 using System.Linq;
 
@@ -181,7 +179,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
         }
 	}
 
-    public void RecievedShot(GameAssets.Shot shot)
+    public void RecievedShot(Shot shot)
     {
         AddDamage(shot.Damage);
     }

@@ -73,7 +73,14 @@ public class GameManager : MonoBehaviour
 
         opponentManager = GameObject.Find("OpponentManagerObj").GetComponent<OpponentManager>();
 
-        BeginMatch();
+        if (PlayerPrefs.GetInt("TutorialRead") == 1)
+        {
+            BeginMatch();
+        }
+        else
+        {
+            ShowTutorial();
+        }
 	}
 
 

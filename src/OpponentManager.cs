@@ -63,6 +63,10 @@ public class OpponentManager : MonoBehaviour
                 item.transform.position = OpponentSpawnPos.position;
             }
         }
+        if (CurrentOpponent is Opponent)
+        {
+            (CurrentOpponent as Opponent).Reset();
+        }
     }
 
     public void StartFighting()
@@ -71,6 +75,10 @@ public class OpponentManager : MonoBehaviour
         {
             item.Reset();
             item.MakeReady();
+        }
+        if (CurrentOpponent is Opponent)
+        {
+            (CurrentOpponent as Opponent).MakeReady();
         }
     }
 

@@ -302,7 +302,7 @@ public class Player : MonoBehaviour, IDrone
 
         if (currentHealth <= 0)
         {
-            gameManager.PlayerDead(win: false);
+            gameManager.PlayerDead(reallyDead: false);
         }
         else
         {

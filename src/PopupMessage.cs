@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 // MonoBehaviour is the base class from which every Unity script derives.
 

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 using System.Linq;
 
 [RequireComponent(typeof(Button))]

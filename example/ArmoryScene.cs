@@ -1,0 +1,6 @@
+public class ArmoryScene
+{
+    public void Play()
+    {
+    }
+}

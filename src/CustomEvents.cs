@@ -1,0 +1,5 @@
+public class CustomEvents
+{
+    public delegate void ShotResultDelegate(bool result);
+    public delegate void VoidDelegate();
+}

@@ -1,0 +1,9 @@
+public enum DroneNames
+{
+    SIMPLEDRONE,
+    GX512,
+    TWOBITS,
+    MONSTERDRONE,
+    ALIENDRONE,
+    PREDATOR
+}

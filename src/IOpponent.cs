@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IOpponent
+{
+    void ColorThis(Color color);
+}
