@@ -16,7 +16,7 @@ public static class Program
         if (mode == "armory")
         {
             new ArmoryScene().Play();
-            return 0;
+            return Engine.Errors.Count == 0 ? 0 : 1;
         }
         var scene = new SceneBuilder();
         MatchInfo match = scene.NewMatch();

@@ -338,15 +338,15 @@ public class SceneBuilder
             Image darkBack = Ui<Image>("DarkBack", Canvas, false);
             Popups = new[]
             {
-                Popup("PopupWin", darkBack, "You won!", string.Empty, "Double it", "Continue"),
-                Popup("PopupLose", darkBack, "You lost", "20", "Double it", "Continue"),
-                Popup("PopupChallengeLose", darkBack, "Challenge failed", "Wanna try again?", "Retry", "Back"),
-                Popup("PopupGeneric", darkBack, string.Empty, string.Empty, "OK", "Cancel"),
-                Popup("PopupOpponentLeftTheFight", darkBack, "Opponent left", "Your opponent left the fight", string.Empty, "OK"),
-                Popup("PopupExtraPoints", darkBack, "Extra points", string.Empty, string.Empty, "Great"),
-                Popup("PopupAdLoading", darkBack, "Loading", "Loading video...", string.Empty, string.Empty),
-                Popup("PopupBeatEmAllWin", darkBack, "Tournament won", string.Empty, string.Empty, "OK"),
-                Popup("PopupBeatEmAllLose", darkBack, "Tournament lost", "They beat you", string.Empty, "OK")
+                Popup("PopupWin", Canvas, darkBack, "You won!", string.Empty, "Double it", "Continue"),
+                Popup("PopupLose", Canvas, darkBack, "You lost", "20", "Double it", "Continue"),
+                Popup("PopupChallengeLose", Canvas, darkBack, "Challenge failed", "Wanna try again?", "Retry", "Back"),
+                Popup("PopupGeneric", Canvas, darkBack, string.Empty, string.Empty, "OK", "Cancel"),
+                Popup("PopupOpponentLeftTheFight", Canvas, darkBack, "Opponent left", "Your opponent left the fight", string.Empty, "OK"),
+                Popup("PopupExtraPoints", Canvas, darkBack, "Extra points", string.Empty, string.Empty, "Great"),
+                Popup("PopupAdLoading", Canvas, darkBack, "Loading", "Loading video...", string.Empty, string.Empty),
+                Popup("PopupBeatEmAllWin", Canvas, darkBack, "Tournament won", string.Empty, string.Empty, "OK"),
+                Popup("PopupBeatEmAllLose", Canvas, darkBack, "Tournament lost", "They beat you", string.Empty, "OK")
             };
 
             GameManager = Obj("GameManagerObj").AddComponent<GameManager>();
@@ -430,9 +430,9 @@ public class SceneBuilder
         hide.Delay = 1;
     }
 
-    public PopupMessage Popup(string name, Image darkBack, string title, string message, string positive, string negative)
+    public static PopupMessage Popup(string name, Transform canvas, Image darkBack, string title, string message, string positive, string negative)
     {
-        PopupMessage popup = Ui<PopupMessage>(name, Canvas, false);
+        PopupMessage popup = Ui<PopupMessage>(name, canvas, false);
         popup.gameObject.AddComponent<AudioSource>();
         popup.DarkBackImage = darkBack;
         popup.TextTitle = Ui<Text>("TextTitle", popup.transform);
