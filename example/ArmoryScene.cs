@@ -29,6 +29,11 @@ public class ArmoryScene
             Manager.TextCoins = SceneBuilder.Ui<Text>("TextCoins", canvas);
             Manager.ShopTabButton = SceneBuilder.Ui<TabButton>("ShopTab", canvas);
             Manager.CustomizeTabButton = SceneBuilder.Ui<TabButton>("CustomizeTab", canvas);
+            foreach (TabButton tab in new[] { Manager.ShopTabButton, Manager.CustomizeTabButton })
+            {
+                tab.ActiveBackground = new Sprite { name = "TabActive" };
+                tab.InactiveBackground = new Sprite { name = "TabInactive" };
+            }
             Manager.ShopPanel = SceneBuilder.Ui<RectTransform>("ShopPanel", canvas, false).gameObject;
             Manager.CustomizePanel = SceneBuilder.Ui<RectTransform>("CustomizePanel", canvas).gameObject;
 
