@@ -217,7 +217,7 @@ public class Armory
 
         SaveDronesToFile();
 
-        VirtualCurrencyManager.Instance.AddVirtualCurrency(-price, false);
+        VirtualCurrencyManager.Instance.AddVirtualCurrency(-price, true);
     }
 
     public bool EncryptPrefs = false;
