@@ -19,7 +19,7 @@ public abstract class World
     protected World()
     {
         Engine.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "dronefights-tests.json");
+        PlayerPrefs.FilePath = Path.Combine(AppContext.BaseDirectory, "dronefights-tests.json");
         PlayerPrefs.DeleteAll();
         PlayerPrefs.SetInt("TutorialRead", 1);
         Fresh(typeof(VirtualCurrencyManager), "_Instance");

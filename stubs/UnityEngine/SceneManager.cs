@@ -45,6 +45,11 @@ namespace UnityEngine.SceneManagement
             active = new Scene { name = sceneName, buildIndex = ScenesInBuild.IndexOf(sceneName) };
         }
 
+        internal static void ClearPending()
+        {
+            pending = null;
+        }
+
         internal static void LoadPending()
         {
             if (pending == null)
