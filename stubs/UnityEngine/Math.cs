@@ -99,8 +99,6 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(); } }
 
-        public float eulerZ { get { return angle; } }
-
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             double a = Math.Atan2(to.y, to.x) - Math.Atan2(from.y, from.x);

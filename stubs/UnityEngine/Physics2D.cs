@@ -20,7 +20,6 @@ namespace UnityEngine
         private Vector2 force;
 
         public float gravityScale = 1f;
-        public float mass = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
 
         public bool IsSleeping { get; private set; }
@@ -82,7 +81,7 @@ namespace UnityEngine
             {
                 if (bodyType == RigidbodyType2D.Dynamic)
                 {
-                    currentVelocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
+                    currentVelocity += (Physics2D.gravity * gravityScale + force) * dt;
                 }
                 position += currentVelocity * dt;
             }
@@ -92,8 +91,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
-
         public Rigidbody2D attachedRigidbody
         {
             get
@@ -118,11 +115,7 @@ namespace UnityEngine
 
         internal Vector2 Center
         {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y);
-            }
+            get { return transform.position; }
         }
 
         internal bool Overlaps(Collider2D other)

@@ -37,8 +37,6 @@ namespace UnityEngine
             get { return parentTransform == null ? this : parentTransform.root; }
         }
 
-        public int childCount { get { return children.Count; } }
-
         public void SetParent(Transform newParent)
         {
             SetParent(newParent, true);
