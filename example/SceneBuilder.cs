@@ -137,7 +137,7 @@ public class SceneBuilder
         ReflectorPrefab = Prefab("ShotReflector", "ShotReflector").AddComponent<ShotReflector>();
         Box(ReflectorPrefab.gameObject, 0.5f, 2.5f);
 
-        PlayerPrefab = MakeDrone<Player>("PlayerDrone", "Player", 1);
+        PlayerPrefab = MakeDrone<Player>("PlayerDrone", "Player");
         PlayerPrefab.GetComponent<Rigidbody2D>().gravityScale = 0.5f;
         PlayerPrefab.InitialWeaponPrefab = NormalWeapon;
         PlayerPrefab.WeaponPositions = WeaponPositions(PlayerPrefab.transform, 1);
@@ -150,7 +150,7 @@ public class SceneBuilder
         PlayerPrefab.MaxHealth = 100;
         PlayerPrefab.DroneName = DroneNames.SIMPLEDRONE;
 
-        BotPrefab = MakeDrone<BotOpponent>("BotDrone", "Bot", -1);
+        BotPrefab = MakeDrone<BotOpponent>("BotDrone", "Bot");
         BotPrefab.InitialWeapon = NormalWeapon;
         BotPrefab.WeaponPositions = WeaponPositions(BotPrefab.transform, -1);
         BotPrefab.ShieldPrefab = ShieldPrefab;
@@ -166,7 +166,7 @@ public class SceneBuilder
         GameObject healthBase = Obj("HealthBarBase", BotPrefab.transform, 0, 1.2f, false);
         Obj("HealthBar", healthBase.transform).AddComponent<SpriteRenderer>();
 
-        OpponentPrefab = MakeDrone<Opponent>("OpponentDrone", "Opponent", -1);
+        OpponentPrefab = MakeDrone<Opponent>("OpponentDrone", "Opponent");
         OpponentPrefab.GetComponent<Rigidbody2D>().isKinematic = true;
         OpponentPrefab.InitialWeaponPrefab = NormalWeapon;
         OpponentPrefab.WeaponPositions = WeaponPositions(OpponentPrefab.transform, -1);
@@ -219,7 +219,7 @@ public class SceneBuilder
         return weapon;
     }
 
-    private static T MakeDrone<T>(string name, string tag, float facing) where T : Component
+    private static T MakeDrone<T>(string name, string tag) where T : Component
     {
         GameObject go = Prefab(name, tag);
         go.layer = LayerMask.NameToLayer("Drone");
