@@ -271,7 +271,7 @@ public class SceneBuilder
         reflector.MaxDamageValue = 30;
 
         Powerup[] forPlayer = { health, shield, rocket, homing, blaster, laser, multiple, flipFlop, lights, shockwave, reflector };
-        Powerup[] forBot = { health, shield, rocket, multiple, shockwave, reflector };
+        Powerup[] forBot = { health, shield, rocket, multiple, reflector };
         InFightPowerups = forPlayer.Select(p => new PowerupInfo { Name = p.name, PowerupPrefab = p, Chance = 10 })
             .Concat(forBot.Select(p => new PowerupInfo { Name = p.name, PowerupPrefab = p, Chance = 10, ForBot = true })).ToArray();
         StartPowerups = new Powerup[] { health, shield, rocket, shockwave, reflector }
@@ -314,11 +314,11 @@ public class SceneBuilder
             Area("MoveArea", "MoveArea", touchLayer, 7.5f, 10, 17, 20);
             Area("ShotArea", "ShotArea", touchLayer, 24, 10, 16, 20);
             int ignore = LayerMask.NameToLayer("Ignore Raycast");
-            Area("TopHideArea", "BotTrigger", ignore, 15, 17, 34, 6).gameObject.AddComponent<BotTriggerArea>().AreaType = BotTriggerArea.AreaTypes.TopHideArea;
+            Area("TopHideArea", "BotTrigger", ignore, 15, 18, 34, 4).gameObject.AddComponent<BotTriggerArea>().AreaType = BotTriggerArea.AreaTypes.TopHideArea;
             Area("ShotArea", "BotTrigger", ignore, 15, 10, 34, 8).gameObject.AddComponent<BotTriggerArea>().AreaType = BotTriggerArea.AreaTypes.ShotArea;
-            Area("BottomHideArea", "BotTrigger", ignore, 15, 3, 34, 6).gameObject.AddComponent<BotTriggerArea>().AreaType = BotTriggerArea.AreaTypes.BottomHideArea;
+            Area("BottomHideArea", "BotTrigger", ignore, 15, 2, 34, 4).gameObject.AddComponent<BotTriggerArea>().AreaType = BotTriggerArea.AreaTypes.BottomHideArea;
             Transform targets = Obj("BotTargets").transform;
-            float[] heights = { 18, 14.5f, 13, 7, 5.5f, 2 };
+            float[] heights = { 19, 17, 13, 7, 3, 1 };
             string[] names = { "TopTop", "TopBottom", "ShotTop", "ShotBottom", "BottomTop", "BottomBottom" };
             for (int i = 0; i < names.Length; i++)
             {

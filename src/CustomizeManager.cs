@@ -48,6 +48,7 @@ public class CustomizeManager : MonoBehaviour
 
     public void ShowCantBuyPopup()
     {
+        Popup.OnPositiveButtonClicked = null;
         Popup.ShowMessage("Oopps", "Can't buy this item", "OK", "Cancel");
     }
 

@@ -73,6 +73,7 @@ public class DroneBuyManager : MonoBehaviour
 
     public void ShowCantBuyPopup()
     {
+        Popup.OnPositiveButtonClicked = null;
         Popup.ShowMessage("Oopps", "Can't buy this item", "OK", "Cancel");
     }
 

@@ -98,7 +98,7 @@ public class ArmoryTests : World
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void TooFewCoinsShowsThePopupWhoseButtonOpensTheShop(bool upgrade)
+    public void TooFewCoinsShowsThePopupWhoseButtonOpensTheShopAndCantBuyOpensNothing(bool upgrade)
     {
         armory.Manager.ShowCustomizeTab();
         if (upgrade)
@@ -117,6 +117,12 @@ public class ArmoryTests : World
         AssertTab(true);
         Assert.Null(Saved(DroneNames.PREDATOR));
         Assert.Equal(2, Saved(DroneNames.SIMPLEDRONE).Speed);
+
+        armory.Manager.ShowCustomizeTab();
+        armory.UpgradeButton(DroneNames.GX512, "Speed").TryBuy();
+        Assert.Equal("Oopps: Can't buy this item", Shown);
+        armory.Popup.PositiveButtonClick();
+        AssertTab(false);
     }
 
     [Fact]

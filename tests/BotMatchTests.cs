@@ -20,4 +20,25 @@ public class BotMatchTests : World
         Assert.Equal(Match.DidPlayerWin ? coins + Match.PointsForWinner : coins + Match.PointsForLoser, Coins);
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void TheBotHitsAPlayerThatHoldsItsHeightAndDoesNotFire()
+    {
+        Fight();
+        Scene.PowerupManager.InFightPowerupProbability = 0;
+        UntilFightStarts();
+        Player player = Scene.GameManager.Player;
+        Input.SetAxis(player.VerticalAxisName, -Physics2D.gravity.y * player.GetComponent<Rigidbody2D>().gravityScale / player.VerticalForce);
+        int hits = 0;
+        float health = player.currentHealth;
+
+        for (int frame = 0; frame < 45 * 50; frame++)
+        {
+            Engine.Frame();
+            hits += player.currentHealth < health ? 1 : 0;
+            health = player.currentHealth;
+        }
+
+        Assert.True(hits >= 5, hits + " hits");
+    }
 }

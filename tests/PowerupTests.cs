@@ -33,7 +33,7 @@ public class PowerupTests : FightWorld
         foreach (PowerupInfo info in Scene.InFightPowerups)
         {
             info.PowerupPrefab.SuitableDrones = info.Name == "Health" ? new[] { DroneNames.SIMPLEDRONE }
-                : info.Name == "Shockwave" ? new[] { DroneNames.GX512 } : new DroneNames[0];
+                : info.Name == "MultipleShot" ? new[] { DroneNames.GX512 } : new DroneNames[0];
         }
 
         player.AddDamage(25);
@@ -42,7 +42,7 @@ public class PowerupTests : FightWorld
         player.AddDamage(10);
         Assert.IsType<Powerup_Health>(Object.FindObjectsOfType<Powerup>().Single());
         Bot.AddDamage(65);
-        Assert.Equal(26, Object.FindObjectsOfType<PowerupShockwave>().Single().transform.position.x);
+        Assert.Equal(26, Object.FindObjectsOfType<PowerupMultipleShot>().Single().transform.position.x);
 
         Scene.PowerupManager.MaxInFightPowerup = 2;
         player.AddDamage(5);
