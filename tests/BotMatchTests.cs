@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class BotMatchTests : World
+public class BotMatchTests : FightWorld
 {
     [Fact]
     public void ABotMatchRunsToItsEndAndPaysTheWinner()
@@ -28,7 +28,7 @@ public class BotMatchTests : World
         Scene.PowerupManager.InFightPowerupProbability = 0;
         UntilFightStarts();
         Player player = Scene.GameManager.Player;
-        Input.SetAxis(player.VerticalAxisName, -Physics2D.gravity.y * player.GetComponent<Rigidbody2D>().gravityScale / player.VerticalForce);
+        Hover(player);
         int hits = 0;
         float health = player.currentHealth;
 

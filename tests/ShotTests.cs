@@ -14,8 +14,14 @@ public abstract class FightWorld : World
         UntilFightStarts();
         Bot.enabled = false;
         Player player = Scene.GameManager.Player;
-        Input.SetAxis(player.VerticalAxisName, -Physics2D.gravity.y * player.GetComponent<Rigidbody2D>().gravityScale / player.VerticalForce);
+        Hover(player);
         return player;
+    }
+
+    /// <summary>Holds the axis at the value that keeps the drone at its height.</summary>
+    protected static void Hover(Player player)
+    {
+        Input.SetAxis(player.VerticalAxisName, -Physics2D.gravity.y * player.GetComponent<Rigidbody2D>().gravityScale / player.VerticalForce);
     }
 
     /// <summary>Moves the bot up out of the player's line of fire.</summary>
