@@ -32,9 +32,9 @@ public class RemoteDevice
                 print("Other device: got ReadyToFight, answering GetReadyToFight");
                 Send(MultiplayerController.Messages.GetReadyToFight);
             }
-            else if (kind == MultiplayerController.Messages.HealthSync && healths[message[2]] != message[1] * 2)
+            else if (kind == MultiplayerController.Messages.HealthSync && healths[message[2]] != (message[1] + message[3] * 256) * 2)
             {
-                healths[message[2]] = message[1] * 2;
+                healths[message[2]] = (message[1] + message[3] * 256) * 2;
                 print("Other device: health of " + (message[2] == 1 ? "the host's drone " : "its own drone ") + healths[message[2]]);
             }
             else if (kind == MultiplayerController.Messages.RoundEnded)

@@ -62,7 +62,7 @@ public class Armory
                     if (string.IsNullOrEmpty(dn)) continue;
 
                     DroneArmoryInfo df =
-                        Defaults.Where(d => d.DroneName.ToString() == dn).FirstOrDefault();
+                        Defaults.Where(info => info.DroneName.ToString() == dn).FirstOrDefault();
 
                     DroneArmoryInfo d = new DroneArmoryInfo();
                     d.DroneName = (DroneNames)System.Enum.Parse(typeof(DroneNames), dn);

@@ -326,6 +326,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
     {
         if (newArea == BotTriggerArea.AreaTypes.ShotArea)
         {
+            speedStep = 0;
             if (UnityEngine.Random.value <= AttackPercentage) //selects target point according to probability
             {
                 target = new Vector2(ShotAreaBottom.position.x, UnityEngine.Random.Range(ShotAreaBottom.position.y, ShotAreaTop.position.y));

@@ -343,22 +343,23 @@ public class GameManager : MonoBehaviour
 
         else if (command == MultiplayerController.Messages.HealthSync)
         {
-            if (data.Length < 3)
+            if (data.Length < 4)
             {
                 return;
             }
 
+            int health = (data[1] + data[3] * 256) * 2;
             if (data[2] == 0)
             {
-                        player.SetHealth(data[1] * 2);
-                        Debug.Log("pl hl sync rec: " + data[1] * 2);
+                        player.SetHealth(health);
+                        Debug.Log("pl hl sync rec: " + health);
             }
             else if (data[2] == 1)
             {
 
                         var enemy = opponentManager.CurrentOpponent as Opponent;
-                        enemy.SetHealth(data[1] * 2);
-                        Debug.Log("op hl sync rec: " + data[1] * 2);
+                        enemy.SetHealth(health);
+                        Debug.Log("op hl sync rec: " + health);
             }
         }
         

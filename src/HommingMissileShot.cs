@@ -54,6 +54,7 @@ public class HommingMissileShot : Shot
 	public override void Reflect()
 	{
 		base.Reflect();
+		this.targetIsPlayer = this.ParentWeapon.IsAPlayerWeapon;
 		// After base.Reflect the shot belongs to the other side, so a non-player missile now
 		// chases the Bot or Opponent and a player missile chases the Player.
 		bool flag = !this.ParentWeapon.IsAPlayerWeapon;

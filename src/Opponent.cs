@@ -99,7 +99,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
         if (lastHealthSyncTime >= healthSyncInterval && MultiplayerController.Instance.IsHost)
         {
             lastHealthSyncTime = 0;
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.OpponentHealthSync, (byte)(currentHealth / 2), 0 }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.OpponentHealthSync, (byte)((int)(currentHealth / 2) % 256), 0, (byte)(currentHealth / 512) }, false);
             Debug.Log("op health sync: " + (byte)currentHealth);
         }
     }
@@ -124,7 +124,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
                 }
                 break;
             case MultiplayerController.Messages.InGamePowerupSpawn:
-                byte yPosInByte = message[1];
+                byte yPosInByte = message[2];
                 float yPosIn = ((yPosInByte * 20) / 255f);
                 SpawnPowerup(message[1], yPosIn);
                 break;

@@ -234,7 +234,7 @@ public class Player : MonoBehaviour, IDrone
         if (MatchInfo.CurrentMatch.IsMultiplayerMatch && lastHealthSyncTime >= healthSyncInterval && MultiplayerController.Instance.IsHost)
         {
             lastHealthSyncTime = 0;
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerHealth, (byte)(currentHealth / 2), 1 }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerHealth, (byte)((int)(currentHealth / 2) % 256), 1, (byte)(currentHealth / 512) }, false);
         }
     }
 
@@ -483,6 +483,11 @@ public class Player : MonoBehaviour, IDrone
 
     public void FlipFlop(int activeTime)
     {
+        if (flipflopped)
+        {
+            return;
+        }
+
         flipflopped = true;
 
         thisRigid.gravityScale *= -1;

@@ -30,6 +30,11 @@ public class Powerup : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
+        if (isConsumed)
+        {
+            return;
+        }
+
         if (other.gameObject.tag == "Player")
         {
             DroneGotThisPowerup(other.GetComponent<Player>());

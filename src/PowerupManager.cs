@@ -94,7 +94,11 @@ public class PowerupManager : MonoBehaviour
             spawnedPowerupCountForOpponent++;
         }
 
-        Instantiate(SelectRandomInFightPowerup(forPlayer), spawnPos, Quaternion.identity);
+        Powerup selectedPowerup = SelectRandomInFightPowerup(forPlayer);
+        if (selectedPowerup != null)
+        {
+            Instantiate(selectedPowerup, spawnPos, Quaternion.identity);
+        }
     }
 
     private Powerup SelectRandomInFightPowerup(bool forPlayer)
@@ -123,7 +127,7 @@ public class PowerupManager : MonoBehaviour
             random -= powerup.Chance;
         }
 
-        return powerups.ToList()[powerups.Count() - 1].PowerupPrefab;
+        return powerups.Select(p => p.PowerupPrefab).LastOrDefault();
     }
 
     public void SpawnPowerupAtPos(byte powerupId, float yPos)

@@ -97,6 +97,12 @@ public class PowerupSelectorButton : MonoBehaviour
             gameObject.SetActive(true);
         }
         else
-            { gameObject.SetActive(false); }
+        {
+            if (isSelected)
+            {
+                Toggle();
+            }
+            gameObject.SetActive(false);
+        }
     }
 }

@@ -12,6 +12,7 @@ public class RateUsManager : MonoBehaviour
 	void Start ()
 	{
 	    isActive = PlayerPrefs.GetInt("Rated", 0) == 0;
+	    PlayCountForRatePopup = PlayerPrefs.GetInt("PlayCountForRatePopup", PlayCountForRatePopup);
 	}
 
 	void Update () {
@@ -36,6 +37,8 @@ public class RateUsManager : MonoBehaviour
             {
                 playCount = 0;
                 PlayCountForRatePopup *= 2;
+                PlayerPrefs.SetInt("PlayCountForRatePopup", PlayCountForRatePopup);
+                isActive = true;
             };
             RatePopup.ShowMessage("Rate Us", "Please rate us if you like our game", "Rate", "Not now");
             isActive = false;

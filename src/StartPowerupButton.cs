@@ -42,6 +42,7 @@ public class StartPowerupButton : MonoBehaviour {
 		}
 
 		childButtons.Clear ();
+		Powerups.Clear ();
 	}
 
 	public void AddPowerup(Powerup pu, int price, bool onlyPowerupPlayerSelected)

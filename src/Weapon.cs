@@ -127,7 +127,7 @@ public class Weapon : MonoBehaviour
 
     private void RefreshCooldownUI()
     {
-        if (imageCooldown == null || !IsAPlayerWeapon)
+        if (imageCooldown == null || !IsAPlayerWeapon || !shotCooldownActive)
         {
             return;
         }

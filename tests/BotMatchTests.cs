@@ -41,4 +41,19 @@ public class BotMatchTests : FightWorld
 
         Assert.True(hits >= 5, hits + " hits");
     }
+
+    [Fact]
+    public void ThePlayerEnteringTheShotAreaStartsTheBotsNewMoveSlowly()
+    {
+        Fight();
+        UntilFightStarts();
+        BotOpponent bot = Scene.OpponentManager.CurrentBot;
+        Engine.Run(1);
+        Vector3 before = bot.transform.position;
+
+        bot.PlayerAreaChanged(BotTriggerArea.AreaTypes.ShotArea);
+        Engine.Frame();
+
+        Assert.InRange((bot.transform.position - before).magnitude, 0, 0.05f);
+    }
 }

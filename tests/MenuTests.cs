@@ -141,9 +141,16 @@ public class MenuTests : World
         PowerupSelectorButton button = SelectorScene()[3];
         Assert.Equal(gxChosen, button.gameObject.activeSelf);
 
+        if (gxChosen)
+        {
+            button.Toggle();
+        }
         panel.CurrentlySelectedDroneChanged(gxChosen ? DroneNames.SIMPLEDRONE : DroneNames.GX512);
         Assert.Equal(!gxChosen, button.gameObject.activeSelf);
         Assert.True(panel.Buttons[0].gameObject.activeSelf);
+        panel.Buttons[0].Toggle();
+        panel.Buttons[1].Toggle();
+        Assert.Equal(new[] { 50, 60 }, panel.SelectedPowerupInfos.Select(c => c.Price));
     }
 
     [Fact]

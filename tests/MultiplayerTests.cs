@@ -78,15 +78,34 @@ public class MultiplayerTests : World
     public void HealthSyncSetsTheDroneItNames()
     {
         Started();
-        Send(M.HealthSync, 30, 0);
+        Send(M.HealthSync, 30, 0, 0);
         Assert.Equal(60, Scene.GameManager.Player.currentHealth);
 
-        Send(M.HealthSync, 20, 1);
+        Send(M.HealthSync, 20, 1, 0);
         Engine.Run(0.6f);
 
         List<byte[]> syncs = Sent(M.HealthSync);
         Assert.Equal(20, syncs.Last(m => m[2] == 0)[1]);
         Assert.Equal(30, syncs.Last(m => m[2] == 1)[1]);
+
+        Send(M.HealthSync, 44, 0, 1);
+        Send(M.HealthSync, 188, 1, 1);
+        Assert.Equal(600, Scene.GameManager.Player.currentHealth);
+        Engine.Run(0.6f);
+        syncs = Sent(M.HealthSync);
+        Assert.Equal(new byte[] { (byte)M.HealthSync, 188, 0, 1 }, syncs.Last(m => m[2] == 0));
+        Assert.Equal(new byte[] { (byte)M.HealthSync, 44, 1, 1 }, syncs.Last(m => m[2] == 1));
+    }
+
+    [Fact]
+    public void APowerupSpawnFromTheOtherDeviceTakesItsIdAndHeight()
+    {
+        Started();
+        Send(M.InGamePowerupSpawn, 8, (byte)(12 / 20f * 255));
+
+        Powerup powerup = Object.FindObjectsOfType<Powerup>().Single();
+        Assert.IsType<PowerupFlipFlop>(powerup);
+        Assert.InRange(powerup.transform.position.y, 11.9f, 12);
     }
 
     [Theory]

@@ -138,6 +138,11 @@ public class PowerupTests : FightWorld
         Assert.Equal(normal, (body.gravityScale, player.VerticalForce, player.transform.localScale.y));
 
         Prefab("FlipFlop").DroneGotThisPowerup(player);
+        Prefab("FlipFlop").DroneGotThisPowerup(player);
+        Engine.Run(4.2f);
+        Assert.Equal(normal, (body.gravityScale, player.VerticalForce, player.transform.localScale.y));
+
+        Prefab("FlipFlop").DroneGotThisPowerup(player);
         player.Reset();
         Engine.Run(4.2f);
         Assert.Equal(normal, (body.gravityScale, player.VerticalForce, player.transform.localScale.y));
@@ -239,5 +244,12 @@ public class PowerupTests : FightWorld
         Assert.Equal(90, player.currentHealth);
         Assert.Equal(210, Coins);
         Assert.False(button.gameObject.activeSelf);
+
+        button.Clear();
+        button.AddPowerup(Scene.PowerupManager.GetStartPowerupByName("StartShield"), 40, true);
+        player.AddDamage(40);
+        button.Toggle();
+        Assert.Equal(50, player.currentHealth);
+        Assert.Equal(170, Coins);
     }
 }
