@@ -20,16 +20,14 @@ public class HommingMissileShot : Shot
 	protected override void Start()
 	{
 		this.thisTransform = base.transform;
-		bool isAPlayerWeapon = this.ParentWeapon.IsAPlayerWeapon;
-		if (isAPlayerWeapon)
+		if (this.ParentWeapon.IsAPlayerWeapon)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("Bot");
-			bool flag = gameObject == null;
-			if (flag)
+			GameObject targetObject = GameObject.FindGameObjectWithTag("Bot");
+			if (targetObject == null)
 			{
-				gameObject = GameObject.FindGameObjectWithTag("Opponent");
+				targetObject = GameObject.FindGameObjectWithTag("Opponent");
 			}
-			this.target = gameObject.transform;
+			this.target = targetObject.transform;
 		}
 		else
 		{
@@ -57,16 +55,14 @@ public class HommingMissileShot : Shot
 		this.targetIsPlayer = this.ParentWeapon.IsAPlayerWeapon;
 		// After base.Reflect the shot belongs to the other side, so a non-player missile now
 		// chases the Bot or Opponent and a player missile chases the Player.
-		bool flag = !this.ParentWeapon.IsAPlayerWeapon;
-		if (flag)
+		if (!this.ParentWeapon.IsAPlayerWeapon)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("Bot");
-			bool flag2 = gameObject == null;
-			if (flag2)
+			GameObject targetObject = GameObject.FindGameObjectWithTag("Bot");
+			if (targetObject == null)
 			{
-				gameObject = GameObject.FindGameObjectWithTag("Opponent");
+				targetObject = GameObject.FindGameObjectWithTag("Opponent");
 			}
-			this.target = gameObject.transform;
+			this.target = targetObject.transform;
 		}
 		else
 		{

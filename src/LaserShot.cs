@@ -37,22 +37,19 @@ public class LaserShot : Shot
 	{
 		// Both the drone's own tag and its collider child's tag lead to the same drone, which is
 		// then looked up by its main tag.
-		bool flag = droneTag == "Player" || droneTag == "PlayerCollider";
-		if (flag)
+		if (droneTag == "Player" || droneTag == "PlayerCollider")
 		{
 			GameObject.FindGameObjectWithTag("Player").GetComponent<Player>().AddDamage(this.ContinousDamage);
 		}
 		else
 		{
-			bool flag2 = droneTag == "Bot" || droneTag == "BotCollider";
-			if (flag2)
+			if (droneTag == "Bot" || droneTag == "BotCollider")
 			{
 				GameObject.FindGameObjectWithTag("Bot").GetComponent<BotOpponent>().AddDamage(this.ContinousDamage);
 			}
 			else
 			{
-				bool flag3 = droneTag == "Opponent" || droneTag == "OpponentCollider";
-				if (flag3)
+				if (droneTag == "Opponent" || droneTag == "OpponentCollider")
 				{
 					GameObject.FindGameObjectWithTag("Opponent").GetComponent<Opponent>().AddDamage(this.ContinousDamage);
 				}
@@ -60,40 +57,34 @@ public class LaserShot : Shot
 		}
 	}
 
-	private void LaserHitSomething(GameObject gameObject)
+	private void LaserHitSomething(GameObject hitObject)
 	{
-		bool flag = gameObject.tag == "Shield";
-		if (flag)
+		if (hitObject.tag == "Shield")
 		{
-			gameObject.GetComponent<Shield>().AddDamage(this.ContinousDamage);
+			hitObject.GetComponent<Shield>().AddDamage(this.ContinousDamage);
 		}
 		else
 		{
-			bool flag2 = gameObject.tag == "ShotReflector";
-			if (flag2)
+			if (hitObject.tag == "ShotReflector")
 			{
 				this.Reflect();
 				// A reflector takes the damage cast to int, so a ContinousDamage of 0.5 truncates
 				// to 0 and does not wear it down.
-				gameObject.GetComponent<ShotReflector>().AddDamage((int)this.ContinousDamage);
+				hitObject.GetComponent<ShotReflector>().AddDamage((int)this.ContinousDamage);
 			}
 			else
 			{
-				bool flag3 = gameObject.tag == "Weapon";
-				if (flag3)
+				if (hitObject.tag == "Weapon")
 				{
-					Weapon component = gameObject.GetComponent<Weapon>();
-					component.ParentDrone.AddDamage(this.ContinousDamage);
+					hitObject.GetComponent<Weapon>().ParentDrone.AddDamage(this.ContinousDamage);
 				}
 				else
 				{
-					bool flag4 = gameObject.tag == "WeaponChild";
-					if (flag4)
+					if (hitObject.tag == "WeaponChild")
 					{
 						// WeaponChild objects sit one level under the Weapon, so the owning drone
 						// is reached through the parent.
-						Weapon component2 = gameObject.transform.parent.GetComponent<Weapon>();
-						component2.ParentDrone.AddDamage(this.ContinousDamage);
+						hitObject.transform.parent.GetComponent<Weapon>().ParentDrone.AddDamage(this.ContinousDamage);
 					}
 				}
 			}

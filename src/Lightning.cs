@@ -59,13 +59,11 @@ public class Lightning : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = Time.time > this.nextRefresh;
-		if (flag)
+		if (Time.time > this.nextRefresh)
 		{
 			// Drawing is skipped while either target is missing, but the refresh time still
 			// advances.
-			bool flag2 = this.Target1 != null && this.Target2 != null;
-			if (flag2)
+			if (this.Target1 != null && this.Target2 != null)
 			{
 				this.LightningBolts[0].DrawLightning(this.Target1.position, this.Target2.position);
 			}

@@ -70,8 +70,7 @@ public class Shot : MonoBehaviour
 
 	protected virtual void Start()
 	{
-		bool flag = this.canMove;
-		if (flag)
+		if (this.canMove)
 		{
 			this.thisRigid.velocity = this.Velocity;
 		}
@@ -107,45 +106,40 @@ public class Shot : MonoBehaviour
 
 	private void OnTriggerEnter2D(Collider2D other)
 	{
-		GameObject gameObject = null;
+		GameObject hitObject = null;
 		// Weapon and drone-collider children are resolved to the object whose tag names the drone:
 		// one parent up, or two for a WeaponChild.
-		bool flag = other.gameObject.tag == "Weapon";
-		if (flag)
+		if (other.gameObject.tag == "Weapon")
 		{
-			gameObject = other.transform.parent.gameObject;
+			hitObject = other.transform.parent.gameObject;
 		}
 		else
 		{
-			bool flag2 = other.gameObject.tag == "WeaponChild";
-			if (flag2)
+			if (other.gameObject.tag == "WeaponChild")
 			{
-				gameObject = other.transform.parent.parent.gameObject;
+				hitObject = other.transform.parent.parent.gameObject;
 			}
 			else
 			{
-				bool flag3 = other.gameObject.tag == "PlayerCollider";
-				if (flag3)
+				if (other.gameObject.tag == "PlayerCollider")
 				{
-					gameObject = other.transform.parent.gameObject;
+					hitObject = other.transform.parent.gameObject;
 				}
 				else
 				{
-					bool flag4 = other.gameObject.tag == "BotCollider";
-					if (flag4)
+					if (other.gameObject.tag == "BotCollider")
 					{
-						gameObject = other.transform.parent.gameObject;
+						hitObject = other.transform.parent.gameObject;
 					}
 					else
 					{
-						bool flag5 = other.gameObject.tag == "OpponentCollider";
-						if (flag5)
+						if (other.gameObject.tag == "OpponentCollider")
 						{
-							gameObject = other.transform.parent.gameObject;
+							hitObject = other.transform.parent.gameObject;
 						}
 						else
 						{
-							gameObject = other.gameObject;
+							hitObject = other.gameObject;
 						}
 					}
 				}
@@ -153,15 +147,13 @@ public class Shot : MonoBehaviour
 		}
 		// Every drone branch skips ShotOrigin, so a shot passes through its shooter, or through a
 		// reflector's owner after a bounce.
-		bool flag6 = gameObject.tag == "Player" && gameObject.transform != this.ShotOrigin;
-		if (flag6)
+		if (hitObject.tag == "Player" && hitObject.transform != this.ShotOrigin)
 		{
 			// Player hits never raise OnShotDestroyed and never play a voice effect.
-			gameObject.GetComponent<Player>().RecievedShot(this);
+			hitObject.GetComponent<Player>().RecievedShot(this);
 			UnityEngine.Object.Instantiate<Transform>(this.DestroyEffect, this.thisRigid.position, Quaternion.identity);
 			AudioSource.PlayClipAtPoint(this.DamageSound, this.thisRigid.position, this.DamageSoundVolume);
-			bool flag7 = this.Damage >= this.MinDamageToShakeCamera;
-			if (flag7)
+			if (this.Damage >= this.MinDamageToShakeCamera)
 			{
 				this.ShakeCamera();
 			}
@@ -169,19 +161,16 @@ public class Shot : MonoBehaviour
 		}
 		else
 		{
-			bool flag8 = gameObject.tag == "Opponent" && gameObject.transform != this.ShotOrigin;
-			if (flag8)
+			if (hitObject.tag == "Opponent" && hitObject.transform != this.ShotOrigin)
 			{
-				gameObject.GetComponent<Opponent>().RecievedShot(this);
+				hitObject.GetComponent<Opponent>().RecievedShot(this);
 				AudioSource.PlayClipAtPoint(this.DamageSound, this.thisRigid.position, this.DamageSoundVolume);
 				UnityEngine.Object.Instantiate<Transform>(this.DestroyEffect, this.thisRigid.position, Quaternion.identity);
-				bool flag9 = this.OnShotDestroyed != null;
-				if (flag9)
+				if (this.OnShotDestroyed != null)
 				{
 					this.OnShotDestroyed(true);
 				}
-				bool flag10 = this.Damage >= this.MinDamageToShakeCamera;
-				if (flag10)
+				if (this.Damage >= this.MinDamageToShakeCamera)
 				{
 					this.ShakeCamera();
 					this.PlayAVoiceEffect();
@@ -190,25 +179,21 @@ public class Shot : MonoBehaviour
 			}
 			else
 			{
-				bool flag11 = gameObject.tag == "Bot" && gameObject.transform != this.ShotOrigin;
-				if (flag11)
+				if (hitObject.tag == "Bot" && hitObject.transform != this.ShotOrigin)
 				{
 					// The Bot is hurt only by player shots or reflected shots. Any other shot
 					// falls through to the border and obstacle checks, which a Bot-tagged object
 					// fails, so nothing happens.
-					bool flag12 = this.ParentWeapon.IsAPlayerWeapon || this.Reflected;
-					if (flag12)
+					if (this.ParentWeapon.IsAPlayerWeapon || this.Reflected)
 					{
-						gameObject.GetComponent<BotOpponent>().RecievedShot(this);
+						hitObject.GetComponent<BotOpponent>().RecievedShot(this);
 						AudioSource.PlayClipAtPoint(this.DamageSound, this.thisRigid.position, this.DamageSoundVolume);
 						UnityEngine.Object.Instantiate<Transform>(this.DestroyEffect, this.thisRigid.position, Quaternion.identity);
-						bool flag13 = this.OnShotDestroyed != null;
-						if (flag13)
+						if (this.OnShotDestroyed != null)
 						{
 							this.OnShotDestroyed(true);
 						}
-						bool flag14 = this.Damage >= this.MinDamageToShakeCamera;
-						if (flag14)
+						if (this.Damage >= this.MinDamageToShakeCamera)
 						{
 							this.ShakeCamera();
 							this.PlayAVoiceEffect();
@@ -217,11 +202,9 @@ public class Shot : MonoBehaviour
 						return;
 					}
 				}
-				bool flag15 = gameObject.tag == "GameBorder";
-				if (flag15)
+				if (hitObject.tag == "GameBorder")
 				{
-					bool flag16 = this.OnShotDestroyed != null;
-					if (flag16)
+					if (this.OnShotDestroyed != null)
 					{
 						this.OnShotDestroyed(false);
 					}
@@ -229,17 +212,14 @@ public class Shot : MonoBehaviour
 				}
 				else
 				{
-					bool flag17 = gameObject.tag == "Obstacle" && !this.CanGoThroughObstacles;
-					if (flag17)
+					if (hitObject.tag == "Obstacle" && !this.CanGoThroughObstacles)
 					{
-						Obstacle component = gameObject.GetComponent<Obstacle>();
+						Obstacle obstacle = hitObject.GetComponent<Obstacle>();
 						// An Obstacle with no Obstacle component still stops the shot, and one
 						// with DontCollideWithShots set lets it pass.
-						bool flag18 = component == null || !component.DontCollideWithShots;
-						if (flag18)
+						if (obstacle == null || !obstacle.DontCollideWithShots)
 						{
-							bool flag19 = this.OnShotDestroyed != null;
-							if (flag19)
+							if (this.OnShotDestroyed != null)
 							{
 								this.OnShotDestroyed(false);
 							}
@@ -265,19 +245,17 @@ public class Shot : MonoBehaviour
 	{
 		// The main camera needs an Animator with a CameraShakeAnim state, and it is enabled here
 		// before playing.
-		Animator component = this.mainCamera.GetComponent<Animator>();
-		component.enabled = true;
-		component.Play("CameraShakeAnim");
+		Animator animator = this.mainCamera.GetComponent<Animator>();
+		animator.enabled = true;
+		animator.Play("CameraShakeAnim");
 	}
 
 	private void PlayAVoiceEffect()
 	{
 		// A voice clip plays about half the time, and only when VoiceEffects is not empty.
-		bool flag = UnityEngine.Random.value < 0.5f;
-		if (!flag)
+		if (UnityEngine.Random.value >= 0.5f)
 		{
-			bool flag2 = this.VoiceEffects.Length > 0;
-			if (flag2)
+			if (this.VoiceEffects.Length > 0)
 			{
 				AudioClip audioClip = this.VoiceEffects[UnityEngine.Random.Range(0, this.VoiceEffects.Length)];
 				AudioSource.PlayClipAtPoint(audioClip, this.thisRigid.position, 1f);

@@ -23,21 +23,18 @@ public class ShotReflector : MonoBehaviour
 
 	private void OnTriggerEnter2D(Collider2D other)
 	{
-		bool flag = other.tag == "Shot";
-		if (flag)
+		if (other.tag == "Shot")
 		{
-			Shot component = other.transform.GetComponent<Shot>();
+			Shot shot = other.transform.GetComponent<Shot>();
 			// The shot takes ParentTransform as its origin, so a second contact with the same shot
 			// is ignored and it cannot hit that owner.
-			bool flag2 = component.ShotOrigin != this.ParentTransform;
-			if (flag2)
+			if (shot.ShotOrigin != this.ParentTransform)
 			{
-				component.ShotOrigin = this.ParentTransform;
-				component.Reflect();
+				shot.ShotOrigin = this.ParentTransform;
+				shot.Reflect();
 				// A budget of 30 survives two shots of Damage 10 and is destroyed by the third.
-				this.MaxDamageValue -= component.Damage;
-				bool flag3 = this.MaxDamageValue <= 0;
-				if (flag3)
+				this.MaxDamageValue -= shot.Damage;
+				if (this.MaxDamageValue <= 0)
 				{
 					UnityEngine.Object.Destroy(base.gameObject);
 				}
@@ -48,8 +45,7 @@ public class ShotReflector : MonoBehaviour
 	public void AddDamage(int damage)
 	{
 		this.MaxDamageValue -= damage;
-		bool flag = this.MaxDamageValue <= 0;
-		if (flag)
+		if (this.MaxDamageValue <= 0)
 		{
 			UnityEngine.Object.Destroy(base.gameObject);
 		}

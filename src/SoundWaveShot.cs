@@ -17,8 +17,7 @@ public class SoundWaveShot : Shot
 
 	private void Update()
 	{
-		bool flag = this.canMove;
-		if (flag)
+		if (this.canMove)
 		{
 			// Growth is linear: a GrowRate of (1,1,1) adds one unit of scale per second.
 			this.thisTransform.localScale += this.GrowRate * Time.deltaTime;

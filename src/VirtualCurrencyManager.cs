@@ -25,8 +25,7 @@ public class VirtualCurrencyManager
 	{
 		get
 		{
-			bool flag = VirtualCurrencyManager._Instance == null;
-			if (flag)
+			if (VirtualCurrencyManager._Instance == null)
 			{
 				VirtualCurrencyManager._Instance = new VirtualCurrencyManager();
 				VirtualCurrencyManager._Instance.ReadFromFile();
@@ -54,26 +53,22 @@ public class VirtualCurrencyManager
 	public void AddVirtualCurrency(int howMany, bool saveToFile = true)
 	{
 		// A zero amount is ignored entirely: no event fires and nothing is saved.
-		bool flag = howMany == 0;
-		if (!flag)
+		if (howMany != 0)
 		{
 			this.totalCurrency += howMany;
 			// Negative amounts spend coins, and the balance floors at zero. For example, 50 +
 			// (-80) gives 0, not -30.
-			bool flag2 = this.totalCurrency < 0;
-			if (flag2)
+			if (this.totalCurrency < 0)
 			{
 				this.totalCurrency = 0;
 			}
-			bool flag3 = this.OnCurrencyChanged != null;
-			if (flag3)
+			if (this.OnCurrencyChanged != null)
 			{
 				this.OnCurrencyChanged();
 			}
 			// Passing false skips the write, and the stored check value is only refreshed when
 			// saving.
-			bool flag4 = saveToFile;
-			if (flag4)
+			if (saveToFile)
 			{
 				this.SaveToFile();
 			}
