@@ -205,7 +205,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
         {
             if(criticalDamageEffect == null)
             {
-                criticalDamageEffect = (Transform)Instantiate(CriticalDamageEffectPrefab, thisTransform.position, CriticalDamageEffectPrefab.transform.rotation);
+                criticalDamageEffect = Instantiate(CriticalDamageEffectPrefab, thisTransform.position, CriticalDamageEffectPrefab.transform.rotation);
                 criticalDamageEffect.parent = thisTransform;
             }    
         }
@@ -383,7 +383,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
     /// <param name="value">Stopper damage value</param>
     public void AddShield(float value)
     {
-        Shield shield = (Shield)Instantiate(ShieldPrefab, ShieldPosition.position, Quaternion.identity);
+        Shield shield = Instantiate(ShieldPrefab, ShieldPosition.position, Quaternion.identity);
         shield.transform.localScale = ShieldPosition.localScale;
         shield.transform.parent = thisTransform;
         shield.ParentTransform = thisTransform;
@@ -402,7 +402,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
     {
         var shotReflectorPos = new Vector2(ShieldPosition.position.x - 0.1f, ShieldPosition.position.y);
 
-        ShotReflector reflector = (ShotReflector)Instantiate(shotReflectorPrefab, shotReflectorPos, Quaternion.identity);
+        ShotReflector reflector = Instantiate(shotReflectorPrefab, shotReflectorPos, Quaternion.identity);
         reflector.MaxDamageValue = maxDamage;
         reflector.transform.localScale = ShieldPosition.localScale;
         reflector.transform.parent = thisTransform;
@@ -445,7 +445,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
 
         Transform weaponPosition = WeaponPositions.Where(w => w.WeaponName == weapon.WeaponName).FirstOrDefault().WeaponPos;
 
-        CurrentWeapon = (Weapon)Instantiate(weapon, weaponPosition.position, weapon.transform.rotation);
+        CurrentWeapon = Instantiate(weapon, weaponPosition.position, weapon.transform.rotation);
         CurrentWeapon.transform.localScale = weaponPosition.localScale;
         CurrentWeapon.ParentDrone = this;
         CurrentWeapon.transform.parent = thisTransform;
@@ -477,7 +477,7 @@ public class BotOpponent : MonoBehaviour, IOpponent, IDrone
     {
         Freeze();
 
-        var effect = (Transform)Instantiate(shockwaveEffect, thisRigid.position, shockwaveEffect.rotation);
+        var effect = Instantiate(shockwaveEffect, thisRigid.position, shockwaveEffect.rotation);
         var selfDestroy = effect.gameObject.AddComponent<SelfDestroy>();
         selfDestroy.Delay = howmanySeconds;
 

@@ -101,7 +101,7 @@ public class GameManager : MonoBehaviour
 
     private void ShowTutorial()
     {
-        var tutorial = Instantiate(TutorialPrefab, Vector2.zero, Quaternion.identity) as Tutorial;
+        var tutorial = Instantiate(TutorialPrefab, Vector2.zero, Quaternion.identity);
         tutorial.transform.SetParent(GameObject.Find("Canvas").transform, false);
         tutorial.OnGotIt = () =>
         {
@@ -118,7 +118,7 @@ public class GameManager : MonoBehaviour
     {
         if (MatchInfo.CurrentMatch.IsAChallenge)
         {
-            challenge = Instantiate(MatchInfo.CurrentMatch.ChallengePrefab) as ChallengeBase;
+            challenge = Instantiate(MatchInfo.CurrentMatch.ChallengePrefab);
 
             MatchInfo.CurrentMatch.PlayerDrone = challenge.GetPlayerDrone();
             MatchInfo.CurrentMatch.BotDrone = challenge.GetOpponentDrone();
@@ -130,7 +130,7 @@ public class GameManager : MonoBehaviour
         }
         else if (MatchInfo.CurrentMatch.IsATournamentLevel)
         {
-            tournamentLevel = Instantiate(MatchInfo.CurrentMatch.TournamentLevelPrefab) as TournamentLevel;
+            tournamentLevel = Instantiate(MatchInfo.CurrentMatch.TournamentLevelPrefab);
 
             MatchInfo.CurrentMatch.BotDrone = tournamentLevel.GetOpponentDrone();
 

@@ -17,7 +17,7 @@ public class LaserWeapon : Weapon
         {
             return null;
         }
-        theShot = Instantiate(WeaponShot, ShotPosition.position, WeaponShot.transform.rotation) as Shot;
+        theShot = Instantiate(WeaponShot, ShotPosition.position, WeaponShot.transform.rotation);
         theShot.transform.parent = transform;
         return theShot;
     }

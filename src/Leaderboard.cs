@@ -31,33 +31,32 @@ public class Leaderboard
 	public void SendScore(){
 		if (Social.localUser != null) {
 			if (Social.localUser.authenticated) {
-				// ReportScore takes a long, so the currency total is cast.
-				Social.ReportScore ((long)VirtualCurrencyManager.Instance.TotalCurrency, LEADERBOARD_ID_HIGHSCORE, null);
+				Social.ReportScore (VirtualCurrencyManager.Instance.TotalCurrency, LEADERBOARD_ID_HIGHSCORE, null);
 			}
 		}
 	}
 
 	public void SendMatchResultRelated(bool won){
-		int num = PlayerPrefs.GetInt ("MatchesWon", 0);
-		int num2 = PlayerPrefs.GetInt ("MatchesLose", 0);
+		int matchesWon = PlayerPrefs.GetInt ("MatchesWon", 0);
+		int matchesLost = PlayerPrefs.GetInt ("MatchesLose", 0);
 		if (won) {
-			num++; 
-			PlayerPrefs.SetInt ("MatchesWon", num);
+			matchesWon++; 
+			PlayerPrefs.SetInt ("MatchesWon", matchesWon);
 		} else {
-			num2++; 
-			PlayerPrefs.SetInt ("MatchesLose", num2);
+			matchesLost++; 
+			PlayerPrefs.SetInt ("MatchesLose", matchesLost);
 		}
 		// Counts are saved before any reporting, so they persist even when nobody is signed in.
 		PlayerPrefs.Save ();
 		// Wins per thousand matches, truncated: 3 wins and 1 loss give 3/4*1000 = 750. The sum is
 		// never zero, since one count was just incremented.
-		int ratio = (int)((float)num / (float)(num + num2) * 1000);
+		int ratio = (int)((float)matchesWon / (matchesWon + matchesLost) * 1000);
 
 		if (Social.localUser != null) {
 			if (Social.localUser.authenticated) {
-				Social.ReportScore ((long)num, LEADERBOARD_ID_MATCHESWON, (bool b) => {
+				Social.ReportScore (matchesWon, LEADERBOARD_ID_MATCHESWON, (bool b) => {
 				});
-				Social.ReportScore ((long)ratio, LEADERBOARD_ID_WONLOSERATIO, (bool b) => {
+				Social.ReportScore (ratio, LEADERBOARD_ID_WONLOSERATIO, (bool b) => {
 				}); 
 			}
 		}

@@ -117,7 +117,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
                 targetPos = new Vector2(thisRigid.position.x, yPos);
                 break;
             case MultiplayerController.Messages.PlayerShot:
-                Shot shot = CurrentWeapon.Shot(thisTransform, new Vector2(1, -1), -1, true);
+                CurrentWeapon.Shot(thisTransform, new Vector2(1, -1), -1, true);
                 if (CurrentWeapon.ShotCount <= 0)
                 {
                     AddWeapon(InitialWeaponPrefab);
@@ -160,7 +160,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
         {
             if (criticalDamageEffect == null)
             {
-                criticalDamageEffect = Instantiate(CriticalDamageEffectPrefab, thisTransform.position, CriticalDamageEffectPrefab.transform.rotation) as Transform;
+                criticalDamageEffect = Instantiate(CriticalDamageEffectPrefab, thisTransform.position, CriticalDamageEffectPrefab.transform.rotation);
                 criticalDamageEffect.parent = thisTransform;
             }
         }
@@ -238,7 +238,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
 
     public void AddShield(float value)
     {
-        Shield s = Instantiate(ShieldPrefab, ShieldPosition.position, Quaternion.identity) as Shield;
+        Shield s = Instantiate(ShieldPrefab, ShieldPosition.position, Quaternion.identity);
         s.transform.localScale = ShieldPosition.localScale;
         s.transform.parent = thisTransform;
         s.ParentTransform = thisTransform;
@@ -270,7 +270,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
         }
 
         Transform weaponPos = WeaponPositions.Where(w => w.WeaponName == weapon.WeaponName).FirstOrDefault().WeaponPos;
-        CurrentWeapon = Instantiate(weapon, weaponPos.position, weapon.transform.rotation) as Weapon;
+        CurrentWeapon = Instantiate(weapon, weaponPos.position, weapon.transform.rotation);
         CurrentWeapon.transform.localScale = weaponPos.localScale;
         CurrentWeapon.transform.parent = thisTransform;
         CurrentWeapon.transform.localScale = weaponPos.localScale;
@@ -288,7 +288,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
     public void ShockWaved(int howmanySeconds, Transform shockwaveEffect)
     {
         Freeze();
-        var sw = Instantiate(shockwaveEffect, thisRigid.position, shockwaveEffect.rotation) as Transform;
+        var sw = Instantiate(shockwaveEffect, thisRigid.position, shockwaveEffect.rotation);
         var delayedDestroyer = sw.gameObject.AddComponent<SelfDestroy>();
         delayedDestroyer.Delay = howmanySeconds;
         Invoke("UnFreeze", howmanySeconds);

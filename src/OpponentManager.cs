@@ -27,7 +27,7 @@ public class OpponentManager : MonoBehaviour
         {
             currentBots = new List<BotOpponent>();
         }
-        CurrentBot = Instantiate(BotPrefab, OpponentSpawnPos.position, Quaternion.identity) as BotOpponent;
+        CurrentBot = Instantiate(BotPrefab, OpponentSpawnPos.position, Quaternion.identity);
         CurrentOpponent = CurrentBot;
         CurrentOpponent.ColorThis(OpponentColors[Random.Range(0, OpponentColors.Length)]);
         CurrentBot.SetPowersByPlayerDrone(playerDrone);
@@ -40,7 +40,7 @@ public class OpponentManager : MonoBehaviour
         {
             currentBots = new List<BotOpponent>();
         }
-        CurrentBot = Instantiate(botPrefab, OpponentSpawnPos.position, Quaternion.identity) as BotOpponent;
+        CurrentBot = Instantiate(botPrefab, OpponentSpawnPos.position, Quaternion.identity);
         CurrentOpponent = CurrentBot;
         CurrentOpponent.ColorThis(OpponentColors[Random.Range(0, OpponentColors.Length)]);
         currentBots.Add(CurrentBot);
@@ -49,7 +49,7 @@ public class OpponentManager : MonoBehaviour
 
     public void SpawnMultiplayerOpponent()
     {
-        CurrentOpponent = Instantiate(OpponentPrefab, OpponentSpawnPos.position, Quaternion.identity) as Opponent;
+        CurrentOpponent = Instantiate(OpponentPrefab, OpponentSpawnPos.position, Quaternion.identity);
         CurrentOpponent.ColorThis(OpponentColors[Random.Range(0, OpponentColors.Length)]);
     }
 

@@ -112,7 +112,7 @@ public class Player : MonoBehaviour, IDrone
             return;
         }
 
-        MaxHealth = Mathf.Clamp((int)(info.Strength * DroneArmoryInfo.STRENGTHFACTOR), 100, 1000);
+        MaxHealth = Mathf.Clamp(info.Strength * DroneArmoryInfo.STRENGTHFACTOR, 100, 1000);
         currentHealth = MaxHealth;
 
         initialWeaponFireRate = info.FireRate;

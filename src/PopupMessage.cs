@@ -8,8 +8,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// MonoBehaviour is the base class from which every Unity script derives.
-
 public class PopupMessage : MonoBehaviour
 {
     public Image DarkBackImage;
@@ -49,8 +47,7 @@ public class PopupMessage : MonoBehaviour
         {
             // Every occurrence of the marker NL becomes a line break, so "SavedNLWell done" shows
             // on two lines.
-            var sane_message = message.Replace("NL", "\r\n");
-            TextMessage.text = sane_message;         
+            TextMessage.text = message.Replace("NL", "\r\n");
         }
 
         if(ButtonPositive != null)

@@ -23,10 +23,10 @@ public class PowerupShockwave : Powerup
     {
         GameManager gameManagerObj = GameObject.Find("GameManagerObj").GetComponent<GameManager>();
 
-        Transform playerTransform = ((IDrone)gameManagerObj.Player).GetTransform;
+        Transform playerTransform = gameManagerObj.Player.GetTransform;
         Vector2 point = new Vector2(playerTransform.position.x, playerTransform.position.y + 2f);
         Instantiate(ShockWaveScreenEffect, point, Quaternion.identity);
 
-        ((IDrone)gameManagerObj.Player).ShockWaved(FreezeTime, ShockWaveEffect);
+        gameManagerObj.Player.ShockWaved(FreezeTime, ShockWaveEffect);
     }
 }

@@ -21,8 +21,7 @@ public class SoundBlasterWeapon : Weapon
 
             for (int i = 0; i < multipleShotCountAtOnce; i++)
             {
-                Shot s = Instantiate(WeaponShot, new Vector2(ShotPosition.position.x, ShotPosition.position.y), WeaponShot.transform.rotation) as
-                    Shot;
+                Shot s = Instantiate(WeaponShot, new Vector2(ShotPosition.position.x, ShotPosition.position.y), WeaponShot.transform.rotation);
                 s.ShotOrigin = shotOrigin;
                 s.ParentWeapon = this;
                 Transform t = s.transform;

@@ -28,7 +28,7 @@ public class StartPowerupPanel : MonoBehaviour
 
     public void AddPowerup(Powerup pu, int price)
     {
-        StartPowerupButtonNew article = Instantiate(ButtonPrefab, Vector2.zero, Quaternion.identity) as StartPowerupButtonNew;
+        StartPowerupButtonNew article = Instantiate(ButtonPrefab, Vector2.zero, Quaternion.identity);
         article.SetPowerup(pu, price);
         article.ParentPanel = this;
         article.transform.SetParent(transform, false);

@@ -81,7 +81,7 @@ public class Weapon : MonoBehaviour
             {
                 theShot = Instantiate(WeaponShot, new Vector2(ShotPosition.position.x + DistanceBetweenShots.x * i,
                     posY + DistanceBetweenShots.y * i),
-                    WeaponShot.transform.rotation) as Shot;
+                    WeaponShot.transform.rotation);
                 theShot.ShotOrigin = shotOrigin;
                 theShot.ParentWeapon = this;
                 theShot.OnShotDestroyed = ShotDestroyed;
