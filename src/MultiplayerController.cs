@@ -28,7 +28,6 @@ public class MultiplayerController : IRoomListener
         GetReadyToFight,
         LogicReadyToFight,
         HealthSync,
-        OpponentHealthSync = HealthSync,
         RoundEnded
     }
 

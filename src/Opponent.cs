@@ -99,7 +99,7 @@ public class Opponent : MonoBehaviour, IOpponent, IDrone
         if (lastHealthSyncTime >= healthSyncInterval && MultiplayerController.Instance.IsHost)
         {
             lastHealthSyncTime = 0;
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.OpponentHealthSync, (byte)((int)(currentHealth / 2) % 256), 0, (byte)(currentHealth / 512) }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.HealthSync, (byte)((int)(currentHealth / 2) % 256), 0, (byte)(currentHealth / 512) }, false);
             Debug.Log("op health sync: " + (byte)currentHealth);
         }
     }

@@ -173,7 +173,7 @@ public class Player : MonoBehaviour, IDrone
 
             if (isShotSuccess && MatchInfo.CurrentMatch.IsMultiplayerMatch)
             {
-                MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerShot, (byte)CurrentWeapon.WeaponShot.ShotType }, false);
+                MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.PlayerShot, (byte)CurrentWeapon.WeaponShot.ShotType }, false);
             }
 
             if (CurrentWeapon.ShotCount <= 0)
@@ -204,7 +204,7 @@ public class Player : MonoBehaviour, IDrone
 
                         if (isShotSuccess && !MatchInfo.CurrentMatch.IsOpponentABot)
                         {
-                            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerShot, (byte)CurrentWeapon.WeaponShot.ShotType }, false);
+                            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.PlayerShot, (byte)CurrentWeapon.WeaponShot.ShotType }, false);
                         }
 
                         if (CurrentWeapon.ShotCount <= 0)
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour, IDrone
         {
             byte position = (byte)((thisTransform.position.y / 20) * 255);
 
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerMessage, position }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.PlayerMove, position }, false);
 
             lastPositionMessageSentTime = 0;
         }
@@ -234,7 +234,7 @@ public class Player : MonoBehaviour, IDrone
         if (MatchInfo.CurrentMatch.IsMultiplayerMatch && lastHealthSyncTime >= healthSyncInterval && MultiplayerController.Instance.IsHost)
         {
             lastHealthSyncTime = 0;
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PlayerHealth, (byte)((int)(currentHealth / 2) % 256), 1, (byte)(currentHealth / 512) }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.HealthSync, (byte)((int)(currentHealth / 2) % 256), 1, (byte)(currentHealth / 512) }, false);
         }
     }
 
@@ -427,7 +427,7 @@ public class Player : MonoBehaviour, IDrone
 
             if (MatchInfo.CurrentMatch.IsMultiplayerMatch)
             {
-                MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.WeaponReset }, false);
+                MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.SwitchToInitialWeapon }, false);
             }
         }
 

@@ -66,7 +66,7 @@ public class Powerup : MonoBehaviour
 
         if (MatchInfo.CurrentMatch.IsMultiplayerMatch)
         {
-            MultiplayerController.Instance.SendMessage(new byte[] { (byte)Opcode.PowerupConsumed, MultiplayerId }, false);
+            MultiplayerController.Instance.SendMessage(new byte[] { (byte)MultiplayerController.Messages.PowerupConsume, MultiplayerId }, false);
         }
     }
 
